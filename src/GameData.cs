@@ -75,6 +75,7 @@ public class GameData
 		GameController.OnShieldItemPurchase += OnShieldItemPurchase;
 		GameController.OnShieldItemSet += OnShieldItemSet;
 		GameController.OnScoreLevelUp += OnScoreLevelUp;
+		GameController.OnBonusCoin += OnBonusCoin;
 		
 		GameController.OnIAP += OnIAP;
 		
@@ -390,6 +391,12 @@ public class GameData
 		
 		int number = PlayerPrefs.GetInt("bonus_claimed_number");
 		PlayerPrefs.SetInt("bonus_claimed_number", ++number);
+	}
+	
+	private void OnBonusCoin(int coin)
+	{
+		OnTotalCoinSet(coin + this.coin);
+		ClaimBonus();
 	}
 	
 	public bool isBonusClaimed()

@@ -349,6 +349,7 @@ public class Shop2Panel : MonoBehaviour
 	
 	void OnPostingCompleteAction (FBPostResult result)
 	{
+		SA_Singleton<SPFacebook>.Instance.OnPostingCompleteAction -= OnPostingCompleteAction;
 		if(result.IsSucceeded) 
 		{
 			if(sound != null && GameData.Instance.GetSoundOn())

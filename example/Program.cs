@@ -1,0 +1,60 @@
+// The game's start: loads the scene, runs the frames at 60 a second and reads typed commands, one a line.
+using System;
+using System.Globalization;
+using UnityEngine;
+
+public static class Program
+{
+	const string Help = "commands: wait SECONDS | press X Y | move X Y | lift | click NAME | back | show | quit";
+
+	public static void Main(string[] args)
+	{
+		int data = Array.IndexOf(args, "--data");
+		if (data >= 0 && data + 1 < args.Length) Application.persistentDataPath = args[data + 1];
+		Scene.Build();
+		Host.Step(1f / 60);
+		Console.WriteLine(Help);
+		string line;
+		while (!Application.isQuitting && (line = Console.ReadLine()) != null)
+		{
+			string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length == 0) continue;
+			Console.WriteLine("> " + line.Trim());
+			switch (w[0])
+			{
+				case "wait": Host.Wait(Number(w, 1)); break;
+				case "press": EasyTouch.Press(0, fingerX = Number(w, 1), fingerY = Number(w, 2)); Host.Step(1f / 60); break;
+				case "move": Glide(Number(w, 1), Number(w, 2)); break;
+				case "lift": EasyTouch.Lift(0); Host.Step(1f / 60); break;
+				case "back": Host.PressKey(KeyCode.Escape); Host.Step(1f / 60); break;
+				case "show": Console.WriteLine(Scene.Screen()); break;
+				case "click":
+					if (w.Length < 2 || !Host.Click(Scene.Find(w[1]))) Console.WriteLine("cannot click " + (w.Length < 2 ? "" : w[1]));
+					else Host.Step(1f / 60);
+					break;
+				case "quit": return;
+				default: Console.WriteLine(Help); break;
+			}
+		}
+	}
+
+	static float fingerX, fingerY;
+
+	/// <summary>A finger slides to its new place over a fifth of a second, as a hand would.</summary>
+	static void Glide(float x, float y)
+	{
+		for (int i = 1; i <= 12; i++)
+		{
+			EasyTouch.Move(0, fingerX + (x - fingerX) * i / 12, fingerY + (y - fingerY) * i / 12);
+			Host.Step(1f / 60);
+		}
+		fingerX = x;
+		fingerY = y;
+	}
+
+	static float Number(string[] w, int i)
+	{
+		float f;
+		return i < w.Length && float.TryParse(w[i], NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : 0;
+	}
+}
