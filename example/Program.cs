@@ -29,7 +29,7 @@ public static class Program
 				case "back": Host.PressKey(KeyCode.Escape); Host.Step(1f / 60); break;
 				case "show": Console.WriteLine(Scene.Screen()); break;
 				case "click":
-					if (w.Length < 2 || !Host.Click(Scene.Find(w[1]))) Console.WriteLine("cannot click " + (w.Length < 2 ? "" : w[1]));
+					if (w.Length < 2 || !Host.Click(Scene.Find<UnityEngine.UI.Selectable>(w[1]))) Console.WriteLine("cannot click " + (w.Length < 2 ? "" : w[1]));
 					else Host.Step(1f / 60);
 					break;
 				case "quit": return;

@@ -144,13 +144,13 @@ public static class Scene
 		}
 	}
 
-	/// <summary>The field-named UI object of that name ("field" or "Panel.field") that can be clicked now.</summary>
-	public static Selectable Find(string name)
+	/// <summary>The field-named UI object of that name ("field" or "Panel.field"), one that can be clicked first.</summary>
+	public static T Find<T>(string name) where T : Component
 	{
 		string[] parts = name.Split('.');
 		return Host.Objects.Where(g => g.name == parts.Last() && (parts.Length == 1 || Panel(g) == parts[0]))
-			.Select(g => g.GetComponent<Selectable>()).Where(s => s != null)
-			.OrderByDescending(s => s.enabled && s.interactable && s.gameObject.activeInHierarchy).FirstOrDefault();
+			.Select(g => g.GetComponent<T>()).Where(c => c != null)
+			.OrderByDescending(c => c.gameObject.activeInHierarchy && (!(c is Selectable s) || s.enabled && s.interactable)).FirstOrDefault();
 	}
 
 	static string Panel(GameObject g)

@@ -406,7 +406,7 @@ public class GameData
 	
 	public void ResetBonus()
 	{
-		if (bonusData.type == BONUS_SCORE)
+		if (GetBonusData().type == BONUS_SCORE)
 		{
 			int requiredScore = PlayerPrefs.GetInt("bonus_required_score2") - 20;
 			PlayerPrefs.SetInt("bonus_required_score2", requiredScore);

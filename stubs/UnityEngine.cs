@@ -247,8 +247,13 @@ namespace UnityEngine
 					Collider2D a = all[i], b = all[j];
 					if ((a.isTrigger || b.isTrigger) && Root(a) != Root(b) && a.bounds.Intersects(b.bounds)) now.Add((a, b));
 				}
-			foreach (var p in now) Contact(p, contacts.Contains(p) ? "OnTriggerStay2D" : "OnTriggerEnter2D");
+			// Exits first, then each contact is in its trigger this frame: entering ones get Enter, then all Stay.
 			foreach (var p in contacts) if (!now.Contains(p)) Contact(p, "OnTriggerExit2D");
+			foreach (var p in now)
+			{
+				if (!contacts.Contains(p)) Contact(p, "OnTriggerEnter2D");
+				Contact(p, "OnTriggerStay2D");
+			}
 			contacts = now;
 		}
 
