@@ -111,6 +111,31 @@ public class RunTests : Fresh
 	}
 
 	[Fact]
+	public void CameraZoomsAndCyclesColoursObstaclesMoveAndTheMusicFadesWithTheFinger()
+	{
+		Random.InitState(3);
+		Start();
+		Camera camera = Camera.main;
+		Color firstColour = camera.backgroundColor;
+		AudioSource music = Find<BgMusic>().GetComponent<AudioSource>();
+		Transform obstacle = Host.Objects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<LevelObject>())
+			.First(o => o != null && (o.moving || o.rotating)).transform;
+		Vector3 obstacleAt = obstacle.localPosition + obstacle.eulerAngles;
+		Touch();
+		HoldAt(0, frames: 60);
+		Assert.Equal(5.5f, camera.orthographicSize, 1);
+		Assert.Equal(0.5f, music.volume, 1);
+		Assert.NotEqual(obstacleAt, obstacle.localPosition + obstacle.eulerAngles);
+		HoldAt(0, frames: 560);
+		Assert.True(Playing);
+		Assert.NotEqual(firstColour, camera.backgroundColor);
+		EasyTouch.Lift(0);
+		Host.Wait(1);
+		Assert.False(music.isPlaying);
+		Assert.Equal(6f, camera.orthographicSize, 1);
+	}
+
+	[Fact]
 	public void ScoreStartsAtTheUpgradeBonusGrowsWithTheClimbAndIsKept()
 	{
 		PlayerPrefs.SetInt("score_level", 2);
