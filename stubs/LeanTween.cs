@@ -102,23 +102,6 @@ public static class LeanTween
 {
 	static readonly List<LTDescr> tweens = new List<LTDescr>();
 
-	/// <summary>Number of tweens not yet finished or cancelled.</summary>
-	public static int tweensRunning
-	{
-		get { return tweens.Count; }
-	}
-
-	/// <summary>True while the object has a tween that is not finished or cancelled.</summary>
-	public static bool isTweening(GameObject go)
-	{
-		foreach (LTDescr tw in tweens) {
-			if ((object)tw.gameObject == (object)go) {
-				return true;
-			}
-		}
-		return false;
-	}
-
 	// anchoredPosition of the RectTransform.
 	public static LTDescr move(RectTransform rt, Vector2 to, float time)
 	{

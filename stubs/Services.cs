@@ -83,17 +83,9 @@ public enum GADBannerSize
 
 public class GoogleMobileAdBanner
 {
-	public readonly TextAnchor Anchor;
-	public readonly GADBannerSize Size;
 	public bool ShowOnLoad = true;
 	public bool IsVisible;
 	public int RefreshCount;
-
-	internal GoogleMobileAdBanner(TextAnchor anchor, GADBannerSize size)
-	{
-		Anchor = anchor;
-		Size = size;
-	}
 
 	public void Show()
 	{
@@ -120,20 +112,17 @@ public static class GoogleMobileAd
 	public static event Action OnInterstitialOpened;
 	public static event Action OnInterstitialClosed;
 
-	public static bool IsInited;
 	public static readonly List<GoogleMobileAdBanner> Banners = new List<GoogleMobileAdBanner>();
-	public static int InterstitialLoads;
 	public static int InterstitialsShown;
 
 	public static void Init()
 	{
-		IsInited = true;
 		Debug.Log("[Ads] init");
 	}
 
 	public static GoogleMobileAdBanner CreateAdBanner(TextAnchor anchor, GADBannerSize size)
 	{
-		GoogleMobileAdBanner banner = new GoogleMobileAdBanner(anchor, size);
+		GoogleMobileAdBanner banner = new GoogleMobileAdBanner();
 		Banners.Add(banner);
 		Debug.Log("[Ads] banner created at " + anchor + ", " + size);
 		return banner;
@@ -142,7 +131,6 @@ public static class GoogleMobileAd
 	// Loads at once.
 	public static void LoadInterstitialAd()
 	{
-		InterstitialLoads++;
 		Debug.Log("[Ads] interstitial loaded");
 		if (OnInterstitialLoaded != null) {
 			OnInterstitialLoaded();
@@ -167,9 +155,7 @@ public static class GoogleMobileAd
 		OnInterstitialLoaded = null;
 		OnInterstitialOpened = null;
 		OnInterstitialClosed = null;
-		IsInited = false;
 		Banners.Clear();
-		InterstitialLoads = 0;
 		InterstitialsShown = 0;
 	}
 }
@@ -194,8 +180,6 @@ namespace UnityEngine.Advertisements
 	{
 		public static bool isSupported = true;
 		public static bool isInitialized;
-		public static string gameId;
-		public static bool testMode;
 		// The result every Show gives; a test may set another.
 		public static ShowResult NextResult = ShowResult.Finished;
 		public static readonly List<string> Shown = new List<string>();
@@ -203,8 +187,6 @@ namespace UnityEngine.Advertisements
 		public static void Initialize(string appId, bool test)
 		{
 			isInitialized = true;
-			gameId = appId;
-			testMode = test;
 			Debug.Log("[VideoAds] initialize " + appId + (test ? " (test mode)" : ""));
 		}
 
@@ -226,8 +208,6 @@ namespace UnityEngine.Advertisements
 		{
 			isSupported = true;
 			isInitialized = false;
-			gameId = null;
-			testMode = false;
 			NextResult = ShowResult.Finished;
 			Shown.Clear();
 		}
@@ -571,11 +551,8 @@ public class ImmersiveMode
 		get { return SA_Singleton<ImmersiveMode>.Instance; }
 	}
 
-	public bool IsEnabled;
-
 	public void EnableImmersiveMode()
 	{
-		IsEnabled = true;
 		Debug.Log("[ImmersiveMode] enabled");
 	}
 }
