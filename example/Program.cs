@@ -23,8 +23,8 @@ public static class Program
 			switch (w[0])
 			{
 				case "wait": Host.Wait(Number(w, 1)); break;
-				case "press": EasyTouch.Press(0, fingerX = Number(w, 1), fingerY = Number(w, 2)); Host.Step(1f / 60); break;
-				case "move": Glide(Number(w, 1), Number(w, 2)); break;
+				case "press": Scene.Press(Number(w, 1), Number(w, 2)); break;
+				case "move": Scene.Glide(Number(w, 1), Number(w, 2)); break;
 				case "lift": EasyTouch.Lift(0); Host.Step(1f / 60); break;
 				case "back": Host.PressKey(KeyCode.Escape); Host.Step(1f / 60); break;
 				case "show": Console.WriteLine(Scene.Screen()); break;
@@ -36,20 +36,6 @@ public static class Program
 				default: Console.WriteLine(Help); break;
 			}
 		}
-	}
-
-	static float fingerX, fingerY;
-
-	/// <summary>A finger slides to its new place over a fifth of a second, as a hand would.</summary>
-	static void Glide(float x, float y)
-	{
-		for (int i = 1; i <= 12; i++)
-		{
-			EasyTouch.Move(0, fingerX + (x - fingerX) * i / 12, fingerY + (y - fingerY) * i / 12);
-			Host.Step(1f / 60);
-		}
-		fingerX = x;
-		fingerY = y;
 	}
 
 	static float Number(string[] w, int i)

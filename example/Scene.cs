@@ -160,6 +160,27 @@ public static class Scene
 		return t.gameObject.name;
 	}
 
+	static float fingerX, fingerY;
+
+	/// <summary>Finger 0 pressed at a screen position, for one frame.</summary>
+	public static void Press(float x, float y)
+	{
+		EasyTouch.Press(0, fingerX = x, fingerY = y);
+		Host.Step(1f / 60);
+	}
+
+	/// <summary>Finger 0 slides to its new place over a fifth of a second, as a hand would.</summary>
+	public static void Glide(float x, float y)
+	{
+		for (int i = 1; i <= 12; i++)
+		{
+			EasyTouch.Move(0, fingerX + (x - fingerX) * i / 12, fingerY + (y - fingerY) * i / 12);
+			Host.Step(1f / 60);
+		}
+		fingerX = x;
+		fingerY = y;
+	}
+
 	/// <summary>Every visible Text with its text, then the saved coins, best score and level.</summary>
 	public static string Screen()
 	{

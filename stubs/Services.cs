@@ -11,12 +11,9 @@ using UnityEngine;
 public static class ServiceStubs
 {
 	internal static readonly List<Action> singletonResets = new List<Action>();
-	// Bumped by Reset, so answers scheduled for a later frame before it are dropped.
-	internal static int generation;
 
 	public static void Reset()
 	{
-		generation++;
 		Action[] resets = singletonResets.ToArray();
 		singletonResets.Clear();
 		foreach (Action reset in resets) {
@@ -28,18 +25,6 @@ public static class ServiceStubs
 		UM_InAppPurchaseManager.ResetState();
 		UM_GameServiceManager.ResetState();
 		UM_ShareUtility.Shares.Clear();
-		MobileNativeMessage.Shown.Clear();
-	}
-
-	// Runs the action on the next frame unless Reset came in between.
-	internal static void Later(Action action)
-	{
-		int gen = generation;
-		Host.NextFrame(() => {
-			if (gen == generation) {
-				action();
-			}
-		});
 	}
 }
 
@@ -327,7 +312,7 @@ public class UM_InAppPurchaseManager
 			return;
 		}
 		connecting = true;
-		ServiceStubs.Later(() => {
+		Host.NextFrame(() => {
 			connecting = false;
 			IsInited = true;
 			IsPurchasingAvailable = true;
@@ -342,7 +327,7 @@ public class UM_InAppPurchaseManager
 	{
 		PurchaseRequests.Add(productId);
 		Debug.Log("[Billing] purchase " + productId);
-		ServiceStubs.Later(() => {
+		Host.NextFrame(() => {
 			UM_PurchaseResult result = new UM_PurchaseResult();
 			result.product = Find(productId);
 			result.isSuccess = acceptPurchases;
@@ -404,13 +389,11 @@ public class SPFacebook
 	public event Action<bool> OnFocusChangedAction;
 	public event Action<FBPostResult> OnPostingCompleteAction;
 
-	public bool IsInited;
 	// One line per post: "link | name | caption | description".
 	public readonly List<string> Posts = new List<string>();
 
 	public void Init()
 	{
-		IsInited = true;
 		Debug.Log("[Facebook] init");
 		if (OnInitCompleteAction != null) {
 			OnInitCompleteAction();
@@ -529,17 +512,8 @@ public static class UM_ShareUtility
 
 public class MobileNativeMessage
 {
-	// One line per message: "title: message".
-	public static readonly List<string> Shown = new List<string>();
-
-	public readonly string Title;
-	public readonly string Message;
-
 	public MobileNativeMessage(string title, string message)
 	{
-		Title = title;
-		Message = message;
-		Shown.Add(title + ": " + message);
 		Debug.Log("[Message] " + title + ": " + message);
 	}
 }

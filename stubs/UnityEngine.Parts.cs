@@ -22,11 +22,8 @@ namespace UnityEngine
 		}
 	}
 
-	public class Sprite : Object { }
-
 	public class SpriteRenderer : Behaviour
 	{
-		public Sprite sprite;
 		public Color color = Color.white;
 	}
 

@@ -14,8 +14,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime, time, timeScale = 1;
-		public static int frameCount;
-		internal static void Reset() { deltaTime = time = 0; timeScale = 1; frameCount = 0; }
+		internal static void Reset() { deltaTime = time = 0; timeScale = 1; }
 	}
 
 	public static class Input

@@ -130,8 +130,6 @@ namespace UnityEngine
 				if (gameObject.activeInHierarchy) Host.Activate(gameObject);
 			}
 		}
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int i) { return children[i]; }
 		public void Rotate(Vector3 eulers) { eulerAngles += eulers; }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 	}
@@ -215,7 +213,6 @@ namespace UnityEngine
 		{
 			Time.deltaTime = dt * Time.timeScale;
 			Time.time += Time.deltaTime;
-			Time.frameCount++;
 			keysDown = new HashSet<KeyCode>(keys);
 			keys.Clear();
 			foreach (Action a in nextFrame.ToList()) { nextFrame.Remove(a); a(); }

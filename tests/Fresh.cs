@@ -55,16 +55,10 @@ public abstract class Fresh : IDisposable
 	protected static string Screen { get { return Scene.Screen(); } }
 
 	/// <summary>A finger on the ball at its start; the first touch starts the run.</summary>
-	protected static void Touch() { EasyTouch.Press(0, fingerX = 360, 480); Host.Step(1f / 60); }
-
-	static float fingerX;
+	protected static void Touch() { Scene.Press(360, 480); }
 
 	/// <summary>The held finger slides to screen x over a fifth of a second, and the ball follows it.</summary>
-	protected static void Steer(float x, float y = 480)
-	{
-		for (int i = 1; i <= 12; i++) { EasyTouch.Move(0, fingerX + (x - fingerX) * i / 12, y); Host.Step(1f / 60); }
-		fingerX = x;
-	}
+	protected static void Steer(float x) { Scene.Glide(x, 480); }
 
 	/// <summary>Ends a held run by steering off the line.</summary>
 	protected static void Fall() { Steer(650); Host.Wait(0.2f); }

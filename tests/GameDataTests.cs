@@ -203,6 +203,17 @@ public class GameDataTests : Fresh
 		Assert.Empty(GoogleMobileAd.Banners);
 	}
 
+	/// <summary>Opens a shop from home, clicks its buttons, lets billing answer, and closes it.</summary>
+	static void Shop(string openButton, string panel, params string[] buttons)
+	{
+		Assert.True(Click(openButton));
+		Host.Wait(0.5f);
+		foreach (string button in buttons) Assert.True(Click(button));
+		Host.Step(1f / 60);
+		Assert.True(Click(panel + ".closeButton"));
+		Host.Wait(0.5f);
+	}
+
 	[Fact]
 	public void TrackedEventsReachAnalyticsWithTheirValues()
 	{
@@ -216,20 +227,8 @@ public class GameDataTests : Fresh
 		Assert.True(Click("BonusPanel.claimButton"));
 		Assert.True(Click("BonusPanel.closeButton"));
 		Host.Wait(0.5f);
-		Assert.True(Click("shopButton"));
-		Host.Wait(0.5f);
-		Assert.True(Click("speedNextLevelButton"));
-		Assert.True(Click("shieldItemPurchaseButton"));
-		Assert.True(Click("scoreNextLevelButton"));
-		Assert.True(Click("ShopPanel.closeButton"));
-		Host.Wait(0.5f);
-		Assert.True(Click("shop2Button"));
-		Host.Wait(0.5f);
-		Assert.True(Click("freeButton"));
-		Assert.True(Click("iap1Button"));
-		Host.Step(1f / 60);
-		Assert.True(Click("Shop2Panel.closeButton"));
-		Host.Wait(0.5f);
+		Shop("shopButton", "ShopPanel", "speedNextLevelButton", "shieldItemPurchaseButton", "scoreNextLevelButton");
+		Shop("shop2Button", "Shop2Panel", "freeButton", "iap1Button");
 		Touch();
 		Fall();
 		Assert.True(Click("continueButton"));
@@ -268,17 +267,8 @@ public class GameDataTests : Fresh
 		GameController.LevelScoreSet(77);
 		Assert.True(Click("soundToggle"));
 		Assert.True(Click("musicToggle"));
-		Assert.True(Click("shopButton"));
-		Host.Wait(0.5f);
-		Assert.True(Click("speedNextLevelButton"));
-		Assert.True(Click("scoreNextLevelButton"));
-		Assert.True(Click("shieldItemPurchaseButton"));
-		Assert.True(Click("ShopPanel.closeButton"));
-		Host.Wait(0.5f);
-		Assert.True(Click("shop2Button"));
-		Host.Wait(0.5f);
-		Assert.True(Click("freeButton"));
-		Assert.True(Click("videoButton"));
+		Shop("shopButton", "ShopPanel", "speedNextLevelButton", "scoreNextLevelButton", "shieldItemPurchaseButton");
+		Shop("shop2Button", "Shop2Panel", "freeButton", "videoButton");
 		Restart();
 		Assert.Equal("BEST: 123", UI<Text>("bestscoreText").text);
 		Assert.False(UI<Toggle>("soundToggle").isOn);
