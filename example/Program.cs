@@ -11,6 +11,8 @@ public static class Program
 	{
 		int data = Array.IndexOf(args, "--data");
 		if (data >= 0 && data + 1 < args.Length) Application.persistentDataPath = args[data + 1];
+		int platform = Array.IndexOf(args, "--platform");
+		if (platform >= 0 && platform + 1 < args.Length) Application.platform = Enum.Parse<RuntimePlatform>(args[platform + 1]);
 		Scene.Build();
 		Host.Step(1f / 60);
 		Console.WriteLine(Help);

@@ -1,6 +1,7 @@
 // The host's part of Unity: builds the game's scene in code, one object for each script, with the values
 // the editor would set. Art and sounds are blank placeholders.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -181,12 +182,29 @@ public static class Scene
 		fingerY = y;
 	}
 
-	/// <summary>Every visible Text with its text, then the saved coins, best score and level.</summary>
+	/// <summary>What show draws, by object name or tag: the ball's core is shown only while the ball is whole.</summary>
+	static readonly Dictionary<string, string> Drawn = new Dictionary<string, string> {
+		{ "playerCore", "ball" }, { "playerHand", "tutorial hand" }, { "LevelCoin", "coin" }, { "LevelObstacle", "obstacle" }, { "LevelEmpty", "hole" } };
+
+	/// <summary>
+	/// Every visible Text with its text; the ball, the tutorial hand and each coin, obstacle and hole in the
+	/// camera's view at their screen places (720 x 1280, y up); each visible toggle; then the saved coins,
+	/// best score and level.
+	/// </summary>
 	public static string Screen()
 	{
 		var lines = Host.Objects.Where(g => g.activeInHierarchy && g.name != "TextCache")
 			.Select(g => g.GetComponent<Text>()).Where(t => t != null && t.enabled && t.text != "")
 			.Select(t => Panel(t.gameObject) + "." + t.gameObject.name + ": " + t.text).ToList();
+		Camera cam = Camera.main;
+		float unit = cam.orthographicSize * 2 / UnityEngine.Screen.height;
+		lines.AddRange(Host.Objects.Where(g => g.activeInHierarchy && (Drawn.ContainsKey(g.name) || Drawn.ContainsKey(g.tag)))
+			.Select(g => new { g, x = (g.transform.position.x - cam.transform.position.x) / unit + UnityEngine.Screen.width / 2f,
+				y = (g.transform.position.y - cam.transform.position.y) / unit + UnityEngine.Screen.height / 2f })
+			.Where(p => p.x >= 0 && p.x <= UnityEngine.Screen.width && p.y >= 0 && p.y <= UnityEngine.Screen.height)
+			.OrderBy(p => p.y).Select(p => (Drawn.GetValueOrDefault(p.g.name) ?? Drawn[p.g.tag]) + " at " + Math.Round(p.x) + " " + Math.Round(p.y)));
+		lines.AddRange(Host.Objects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Toggle>()).Where(t => t != null && t.enabled)
+			.Select(t => Panel(t.gameObject) + "." + t.gameObject.name + ": " + (t.isOn ? "on" : "off")));
 		GameData data = GameData.Instance;
 		lines.Add("coins " + data.GetTotalCoin() + ", best score " + data.GetBestScore() + ", level " + data.GetLevel());
 		return string.Join(Environment.NewLine, lines);

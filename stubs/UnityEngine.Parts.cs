@@ -35,7 +35,7 @@ namespace UnityEngine
 
 	public class AudioClip : Object { }
 
-	/// <summary>Plays nothing: it keeps its state and records what was played.</summary>
+	/// <summary>Plays nothing: it keeps its state, records what was played and logs when a sound starts, pauses or stops.</summary>
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
@@ -44,10 +44,11 @@ namespace UnityEngine
 		public bool isPlaying { get; private set; }
 		public List<AudioClip> played = new List<AudioClip>();
 
-		public void Play() { isPlaying = true; played.Add(clip); }
-		public void Pause() { isPlaying = false; }
-		public void Stop() { isPlaying = false; }
-		public void PlayOneShot(AudioClip c) { played.Add(c); }
+		public void Play() { isPlaying = true; PlayOneShot(clip); }
+		public void Pause() { Halt("paused"); }
+		public void Stop() { Halt("stopped"); }
+		public void PlayOneShot(AudioClip c) { played.Add(c); Debug.Log("[Audio] " + gameObject.name + (c ? ": " + c.name : "")); }
+		void Halt(string how) { if (isPlaying) Debug.Log("[Audio] " + gameObject.name + ": " + how); isPlaying = false; }
 		internal override void Cloned() { played = new List<AudioClip>(); isPlaying = false; }
 	}
 
