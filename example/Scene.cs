@@ -198,11 +198,11 @@ public static class Scene
 			.Select(t => Panel(t.gameObject) + "." + t.gameObject.name + ": " + t.text).ToList();
 		Camera cam = Camera.main;
 		float unit = cam.orthographicSize * 2 / UnityEngine.Screen.height;
+		Vector3 centre = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
 		lines.AddRange(Host.Objects.Where(g => g.activeInHierarchy && (Drawn.ContainsKey(g.name) || Drawn.ContainsKey(g.tag)))
-			.Select(g => new { g, x = (g.transform.position.x - cam.transform.position.x) / unit + UnityEngine.Screen.width / 2f,
-				y = (g.transform.position.y - cam.transform.position.y) / unit + UnityEngine.Screen.height / 2f })
-			.Where(p => p.x >= 0 && p.x <= UnityEngine.Screen.width && p.y >= 0 && p.y <= UnityEngine.Screen.height)
-			.OrderBy(p => p.y).Select(p => (Drawn.GetValueOrDefault(p.g.name) ?? Drawn[p.g.tag]) + " at " + Math.Round(p.x) + " " + Math.Round(p.y)));
+			.Select(g => new { g, at = (g.transform.position - cam.transform.position) / unit + centre })
+			.Where(p => p.at.x >= 0 && p.at.x <= centre.x * 2 && p.at.y >= 0 && p.at.y <= centre.y * 2)
+			.OrderBy(p => p.at.y).Select(p => (Drawn.GetValueOrDefault(p.g.name) ?? Drawn[p.g.tag]) + " at " + Math.Round(p.at.x) + " " + Math.Round(p.at.y)));
 		lines.AddRange(Host.Objects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Toggle>()).Where(t => t != null && t.enabled)
 			.Select(t => Panel(t.gameObject) + "." + t.gameObject.name + ": " + (t.isOn ? "on" : "off")));
 		GameData data = GameData.Instance;
