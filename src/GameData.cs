@@ -457,7 +457,7 @@ public class GameData
 		int coin = 0;
 		int requiredScore = 0;
 
-		if (level == levelMax-1)
+		if (level >= levelMax)
 		{
 			luckyNumber = 2;
 		}

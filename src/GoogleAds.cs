@@ -42,11 +42,15 @@ public class GoogleAds : MonoBehaviour
 	
 	private void OnDestroy()
 	{
-		if (GameData.Instance.GetIAP(GameData.IAP_REMOVEADS_ID))
+		if (banner == null)
 		{
 			return;
 		}
 	
+		GoogleMobileAd.OnInterstitialLoaded -= OnInterstisialsLoaded;
+		GoogleMobileAd.OnInterstitialOpened -= OnInterstisialsOpen;
+		GoogleMobileAd.OnInterstitialClosed -= OnInterstitialClosed;
+		
 		GameController.OnGameHome -= OnGameHome;
 		GameController.OnGameContinue -= OnGameContinue;
 		GameController.OnGameContinueCoin -= OnGameContinueCoin;

@@ -85,6 +85,7 @@ public class HomePanel : MonoBehaviour
         GameController.OnGameBonus -= OnGameBonus;
         GameController.OnGameExit -= OnGameExit;
         GameController.OnGameResume -= OnGameResume;
+        UM_GameServiceManager.OnPlayerConnected -= OnPlayerConnected;
     }
 
     void Start()
@@ -270,6 +271,7 @@ public class HomePanel : MonoBehaviour
         else
         {
             // The handler removes itself after the first connect.
+            UM_GameServiceManager.OnPlayerConnected -= OnPlayerConnected;
             UM_GameServiceManager.OnPlayerConnected += OnPlayerConnected;
             UM_GameServiceManager.Instance.Connect();
         }

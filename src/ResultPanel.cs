@@ -68,6 +68,9 @@ public class ResultPanel : MonoBehaviour {
 		moreButton.onClick.RemoveAllListeners();
 		closeButton.onClick.RemoveAllListeners();
 
+		SA_Singleton<SPFacebook>.Instance.OnInitCompleteAction -= OnInit;
+		SA_Singleton<SPFacebook>.Instance.OnFocusChangedAction -= OnFocusChanged;
+
 		GameController.OnGameHome -= OnGameHome;
 		GameController.OnGameContinue -= OnGameContinue;
 		GameController.OnGameResult -= OnGameResult;

@@ -114,6 +114,7 @@ public class Shop2Panel : MonoBehaviour
 		
 		UM_InAppPurchaseManager.OnBillingConnectFinishedAction -= OnBillingConnectFinishedAction;
 		UM_InAppPurchaseManager.OnPurchaseFlowFinishedAction -= OnPurchaseFlowFinishedAction;
+		SA_Singleton<SPFacebook>.Instance.OnPostingCompleteAction -= OnPostingCompleteAction;
 	}
 	
 	void Update()
@@ -339,6 +340,7 @@ public class Shop2Panel : MonoBehaviour
 			else if(Application.platform == RuntimePlatform.IPhonePlayer)
 				url = "https://linerunner.example/ios";
 			
+			SA_Singleton<SPFacebook>.Instance.OnPostingCompleteAction -= OnPostingCompleteAction;
 			SA_Singleton<SPFacebook>.Instance.OnPostingCompleteAction += OnPostingCompleteAction;
 			SA_Singleton<SPFacebook>.Instance.PostWithAuthCheck (string.Empty, url, "Follow the Line EX",
 			                                                          Localization.Instance.GetText ("share2"),

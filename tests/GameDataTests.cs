@@ -199,6 +199,10 @@ public class GameDataTests : Fresh
 		}
 		Assert.False(GoogleMobileAd.Banners.Single().IsVisible);
 		Assert.Equal(0, GoogleMobileAd.InterstitialsShown);
+		// A scene reload destroys the ads object; the game's static events keep no handler of it.
+		Host.Reset();
+		Assert.DoesNotContain(typeof(GameController).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+			.Select(f => f.GetValue(null) as Delegate).Where(d => d != null).SelectMany(d => d.GetInvocationList()), h => h.Target is GoogleAds);
 		Restart();
 		Assert.Empty(GoogleMobileAd.Banners);
 	}
