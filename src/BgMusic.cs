@@ -11,20 +11,16 @@ public class BgMusic : MonoBehaviour
     private bool fadeOut;
     private bool fadeIn = true;
 
-    public BgMusic()
-    {
-    }
-
     private void Awake()
     {
         sound = GetComponent<AudioSource>();
         // These are static events, so every handler added here is removed again in OnDestroy.
-        GameController.OnGameHome += new GameController.GameState(OnGameHome);
-        GameController.OnGameStart += new GameController.GameState(OnGameStart);
-        GameController.OnGameContinue += new GameController.GameState(OnGameContinue);
-        GameController.OnGameOver += new GameController.GameState(OnGameOver);
-        GameController.OnPlayerTouchStart += new GameController.PlayerTouchAction(OnPlayerTouchStart);
-        GameController.OnPlayerTouchUp += new GameController.PlayerTouchAction(OnPlayerTouchUp);
+        GameController.OnGameHome += OnGameHome;
+        GameController.OnGameStart += OnGameStart;
+        GameController.OnGameContinue += OnGameContinue;
+        GameController.OnGameOver += OnGameOver;
+        GameController.OnPlayerTouchStart += OnPlayerTouchStart;
+        GameController.OnPlayerTouchUp += OnPlayerTouchUp;
     }
 
     private void Update()
@@ -52,12 +48,12 @@ public class BgMusic : MonoBehaviour
 
     private void OnDestroy()
     {
-        GameController.OnGameHome -= new GameController.GameState(OnGameHome);
-        GameController.OnGameStart -= new GameController.GameState(OnGameStart);
-        GameController.OnGameContinue -= new GameController.GameState(OnGameContinue);
-        GameController.OnGameOver -= new GameController.GameState(OnGameOver);
-        GameController.OnPlayerTouchStart -= new GameController.PlayerTouchAction(OnPlayerTouchStart);
-        GameController.OnPlayerTouchUp -= new GameController.PlayerTouchAction(OnPlayerTouchUp);
+        GameController.OnGameHome -= OnGameHome;
+        GameController.OnGameStart -= OnGameStart;
+        GameController.OnGameContinue -= OnGameContinue;
+        GameController.OnGameOver -= OnGameOver;
+        GameController.OnPlayerTouchStart -= OnPlayerTouchStart;
+        GameController.OnPlayerTouchUp -= OnPlayerTouchUp;
     }
 
     private void OnGameHome()

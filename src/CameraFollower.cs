@@ -17,7 +17,7 @@ public class CameraFollower : MonoBehaviour
     private float speed;
     private float speedTarget;
     private float speedEasing = 2f;
-    private Vector3 position = default(Vector3);
+    private Vector3 position;
     private Camera cameraMain;
     private float cameraSizeTo;
     private SpriteRenderer gradientSpriteRenderer;
@@ -48,30 +48,26 @@ public class CameraFollower : MonoBehaviour
     private Color gColor6 = new Color32(210, 100, 200, 200);
     private Color gColor7 = new Color32(100, 120, 255, 200);
 
-    public CameraFollower()
-    {
-    }
-
     private void Awake()
     {
         cameraMain = GetComponent<Camera>();
         gradientSpriteRenderer = gradient.GetComponent<SpriteRenderer>();
-        GameController.OnGameHome += new GameController.GameState(OnGameHome);
-        GameController.OnGameContinue += new GameController.GameState(OnGameContinue);
-        GameController.OnGameOver += new GameController.GameState(OnGameOver);
-        GameController.OnLevelShieldDeplete += new GameController.LevelItemAction(OnLevelShieldDeplete);
-        GameController.OnPlayerTouchStart += new GameController.PlayerTouchAction(OnPlayerTouchStart);
-        GameController.OnPlayerTouchUp += new GameController.PlayerTouchAction(OnPlayerTouchUp);
+        GameController.OnGameHome += OnGameHome;
+        GameController.OnGameContinue += OnGameContinue;
+        GameController.OnGameOver += OnGameOver;
+        GameController.OnLevelShieldDeplete += OnLevelShieldDeplete;
+        GameController.OnPlayerTouchStart += OnPlayerTouchStart;
+        GameController.OnPlayerTouchUp += OnPlayerTouchUp;
     }
 
     private void OnDestroy()
     {
-        GameController.OnGameHome -= new GameController.GameState(OnGameHome);
-        GameController.OnGameContinue -= new GameController.GameState(OnGameContinue);
-        GameController.OnGameOver -= new GameController.GameState(OnGameOver);
-        GameController.OnLevelShieldDeplete -= new GameController.LevelItemAction(OnLevelShieldDeplete);
-        GameController.OnPlayerTouchStart -= new GameController.PlayerTouchAction(OnPlayerTouchStart);
-        GameController.OnPlayerTouchUp -= new GameController.PlayerTouchAction(OnPlayerTouchUp);
+        GameController.OnGameHome -= OnGameHome;
+        GameController.OnGameContinue -= OnGameContinue;
+        GameController.OnGameOver -= OnGameOver;
+        GameController.OnLevelShieldDeplete -= OnLevelShieldDeplete;
+        GameController.OnPlayerTouchStart -= OnPlayerTouchStart;
+        GameController.OnPlayerTouchUp -= OnPlayerTouchUp;
     }
 
     /// <summary>
@@ -80,8 +76,7 @@ public class CameraFollower : MonoBehaviour
     /// </summary>
     private void Init()
     {
-        PowerupData a = GameData.Instance.GetCurrentSpeedLevelData();
-        speedFactor = a.factor;
+        speedFactor = GameData.Instance.GetCurrentSpeedLevelData().factor;
         cameraSizeTo = 6f;
         speed = 0f;
         speedTarget = 0f;
@@ -107,8 +102,7 @@ public class CameraFollower : MonoBehaviour
     /// </summary>
     private void Init2()
     {
-        PowerupData a = GameData.Instance.GetCurrentSpeedLevelData();
-        speedFactor = a.factor;
+        speedFactor = GameData.Instance.GetCurrentSpeedLevelData().factor;
         cameraSizeTo = 6f;
         speed = 0f;
         speedTarget = 0f;
@@ -132,7 +126,7 @@ public class CameraFollower : MonoBehaviour
     {
         state = State.IDLE;
         // Short shake about the x axis, repeated twice.
-        LeanTween.rotateAroundLocal(base.gameObject, Vector3.right, 0.5f, 0.12f).setEase(LeanTweenType.easeShake).setLoopClamp().setRepeat(2);
+        LeanTween.rotateAroundLocal(gameObject, Vector3.right, 0.5f, 0.12f).setEase(LeanTweenType.easeShake).setLoopClamp().setRepeat(2);
     }
 
     private void LateUpdate()
@@ -164,52 +158,52 @@ public class CameraFollower : MonoBehaviour
         if (currTime2 > 10f && !changedColor1)
         {
             changedColor1 = true;
-            LeanTween.value(base.gameObject, updateColor, bgColor0, bgColor1, 0.6f).setEase(LeanTweenType.easeOutQuad);
-            LeanTween.value(base.gameObject, updateColor2, gColor0, gColor1, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateColor, bgColor0, bgColor1, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateColor2, gColor0, gColor1, 0.6f).setEase(LeanTweenType.easeOutQuad);
         }
         else if (currTime2 > 20f && !changedColor2)
         {
             changedColor2 = true;
-            LeanTween.value(base.gameObject, updateColor, bgColor1, bgColor2, 0.6f).setEase(LeanTweenType.easeOutQuad);
-            LeanTween.value(base.gameObject, updateColor2, gColor1, gColor2, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateColor, bgColor1, bgColor2, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateColor2, gColor1, gColor2, 0.6f).setEase(LeanTweenType.easeOutQuad);
         }
         else if (currTime2 > 30f && !changedColor3)
         {
             changedColor3 = true;
-            LeanTween.value(base.gameObject, updateColor, bgColor2, bgColor3, 0.6f).setEase(LeanTweenType.easeOutQuad);
-            LeanTween.value(base.gameObject, updateColor2, gColor2, gColor3, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateColor, bgColor2, bgColor3, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateColor2, gColor2, gColor3, 0.6f).setEase(LeanTweenType.easeOutQuad);
         }
         else if (currTime2 > 40f && !changedColor4)
         {
             changedColor4 = true;
-            LeanTween.value(base.gameObject, updateColor, bgColor3, bgColor4, 0.6f).setEase(LeanTweenType.easeOutQuad);
-            LeanTween.value(base.gameObject, updateColor2, gColor3, gColor4, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateColor, bgColor3, bgColor4, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateColor2, gColor3, gColor4, 0.6f).setEase(LeanTweenType.easeOutQuad);
         }
         else if (currTime2 > 50f && !changedColor5)
         {
             changedColor5 = true;
-            LeanTween.value(base.gameObject, updateColor, bgColor4, bgColor5, 0.6f).setEase(LeanTweenType.easeOutQuad);
-            LeanTween.value(base.gameObject, updateColor2, gColor4, gColor5, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateColor, bgColor4, bgColor5, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateColor2, gColor4, gColor5, 0.6f).setEase(LeanTweenType.easeOutQuad);
         }
         else if (currTime2 > 60f && !changedColor6)
         {
             changedColor6 = true;
-            LeanTween.value(base.gameObject, updateColor, bgColor5, bgColor6, 0.6f).setEase(LeanTweenType.easeOutQuad);
-            LeanTween.value(base.gameObject, updateColor2, gColor5, gColor6, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateColor, bgColor5, bgColor6, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateColor2, gColor5, gColor6, 0.6f).setEase(LeanTweenType.easeOutQuad);
         }
         else if (currTime2 > 70f && !changedColor7)
         {
             changedColor7 = true;
-            LeanTween.value(base.gameObject, updateColor, bgColor6, bgColor7, 0.6f).setEase(LeanTweenType.easeOutQuad);
-            LeanTween.value(base.gameObject, updateColor2, gColor6, gColor7, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateColor, bgColor6, bgColor7, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateColor2, gColor6, gColor7, 0.6f).setEase(LeanTweenType.easeOutQuad);
         }
         else if (currTime2 > 80f && !changedColor0)
         {
             // Colour pair 0 returns at 80 s and the timer resets at 90 s. The next change is at 10
             // s, so pair 0 stays for 20 s while the others stay for 10 s.
             changedColor0 = true;
-            LeanTween.value(base.gameObject, updateColor, bgColor7, bgColor0, 0.6f).setEase(LeanTweenType.easeOutQuad);
-            LeanTween.value(base.gameObject, updateColor2, gColor7, gColor0, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateColor, bgColor7, bgColor0, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateColor2, gColor7, gColor0, 0.6f).setEase(LeanTweenType.easeOutQuad);
         }
         else if (currTime2 > 90f)
         {
@@ -239,7 +233,7 @@ public class CameraFollower : MonoBehaviour
     private void OnLevelShieldDeplete(GameObject go)
     {
         // A lighter, shorter shake than on game over.
-        LeanTween.rotateAroundLocal(base.gameObject, Vector3.right, 0.3f, 0.1f).setEase(LeanTweenType.easeShake).setLoopClamp().setRepeat(2);
+        LeanTween.rotateAroundLocal(gameObject, Vector3.right, 0.3f, 0.1f).setEase(LeanTweenType.easeShake).setLoopClamp().setRepeat(2);
     }
 
     private void OnPlayerTouchStart()

@@ -2,10 +2,6 @@ using UnityEngine;
 
 public class LevelCoin : MonoBehaviour
 {
-    public LevelCoin()
-    {
-    }
-
     public void Init()
     {
         // Integer Random.Range excludes the upper bound, so each coin shows with even odds.
