@@ -21,8 +21,8 @@ public class CameraFollower : MonoBehaviour
     private Camera cameraMain;
     private float cameraSizeTo;
     private SpriteRenderer gradientSpriteRenderer;
-    private float temp;
-    private float currTime2;
+    private float cameraSize;
+    private float colorTime;
     private bool changedColor0;
     private bool changedColor1;
     private bool changedColor2;
@@ -82,7 +82,7 @@ public class CameraFollower : MonoBehaviour
         speedTarget = 0f;
         gradientSpriteRenderer.color = gColor0;
         cameraMain.backgroundColor = bgColor0;
-        currTime2 = 0f;
+        colorTime = 0f;
         changedColor0 = false;
         changedColor1 = false;
         changedColor2 = false;
@@ -100,7 +100,7 @@ public class CameraFollower : MonoBehaviour
     /// Reset for continuing, which keeps the current colours, the colour timer and any running
     /// tweens.
     /// </summary>
-    private void Init2()
+    private void InitContinue()
     {
         speedFactor = GameData.Instance.GetCurrentSpeedLevelData().factor;
         cameraSizeTo = 6f;
@@ -118,7 +118,7 @@ public class CameraFollower : MonoBehaviour
 
     private void OnGameContinue()
     {
-        Init2();
+        InitContinue();
         state = State.IDLE;
     }
 
@@ -132,10 +132,10 @@ public class CameraFollower : MonoBehaviour
     private void LateUpdate()
     {
         // Zoom eases every frame, even when idle, so it settles back to 6 after release or reset.
-        temp = cameraMain.orthographicSize;
-        if (temp != cameraSizeTo)
+        cameraSize = cameraMain.orthographicSize;
+        if (cameraSize != cameraSizeTo)
         {
-            cameraMain.orthographicSize = Mathf.Lerp(temp, cameraSizeTo, 10f*Time.deltaTime);
+            cameraMain.orthographicSize = Mathf.Lerp(cameraSize, cameraSizeTo, 10f*Time.deltaTime);
         }
         // IDLE freezes the camera. PAUSE keeps moving so the speed can ease down to 0.
         if (state == State.IDLE)
@@ -151,64 +151,64 @@ public class CameraFollower : MonoBehaviour
             return;
         }
         // The colour timer runs only during PLAY, so it stops while the screen is released.
-        currTime2 += Time.deltaTime;
+        colorTime += Time.deltaTime;
         // The else-if chain starts at most one change per frame, and each flag lets its 0.6 s
         // blend fire only once. Each tween starts from the listed colour, not from the colour
         // currently shown.
-        if (currTime2 > 10f && !changedColor1)
+        if (colorTime > 10f && !changedColor1)
         {
             changedColor1 = true;
             LeanTween.value(gameObject, updateColor, bgColor0, bgColor1, 0.6f).setEase(LeanTweenType.easeOutQuad);
-            LeanTween.value(gameObject, updateColor2, gColor0, gColor1, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateGradientColor, gColor0, gColor1, 0.6f).setEase(LeanTweenType.easeOutQuad);
         }
-        else if (currTime2 > 20f && !changedColor2)
+        else if (colorTime > 20f && !changedColor2)
         {
             changedColor2 = true;
             LeanTween.value(gameObject, updateColor, bgColor1, bgColor2, 0.6f).setEase(LeanTweenType.easeOutQuad);
-            LeanTween.value(gameObject, updateColor2, gColor1, gColor2, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateGradientColor, gColor1, gColor2, 0.6f).setEase(LeanTweenType.easeOutQuad);
         }
-        else if (currTime2 > 30f && !changedColor3)
+        else if (colorTime > 30f && !changedColor3)
         {
             changedColor3 = true;
             LeanTween.value(gameObject, updateColor, bgColor2, bgColor3, 0.6f).setEase(LeanTweenType.easeOutQuad);
-            LeanTween.value(gameObject, updateColor2, gColor2, gColor3, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateGradientColor, gColor2, gColor3, 0.6f).setEase(LeanTweenType.easeOutQuad);
         }
-        else if (currTime2 > 40f && !changedColor4)
+        else if (colorTime > 40f && !changedColor4)
         {
             changedColor4 = true;
             LeanTween.value(gameObject, updateColor, bgColor3, bgColor4, 0.6f).setEase(LeanTweenType.easeOutQuad);
-            LeanTween.value(gameObject, updateColor2, gColor3, gColor4, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateGradientColor, gColor3, gColor4, 0.6f).setEase(LeanTweenType.easeOutQuad);
         }
-        else if (currTime2 > 50f && !changedColor5)
+        else if (colorTime > 50f && !changedColor5)
         {
             changedColor5 = true;
             LeanTween.value(gameObject, updateColor, bgColor4, bgColor5, 0.6f).setEase(LeanTweenType.easeOutQuad);
-            LeanTween.value(gameObject, updateColor2, gColor4, gColor5, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateGradientColor, gColor4, gColor5, 0.6f).setEase(LeanTweenType.easeOutQuad);
         }
-        else if (currTime2 > 60f && !changedColor6)
+        else if (colorTime > 60f && !changedColor6)
         {
             changedColor6 = true;
             LeanTween.value(gameObject, updateColor, bgColor5, bgColor6, 0.6f).setEase(LeanTweenType.easeOutQuad);
-            LeanTween.value(gameObject, updateColor2, gColor5, gColor6, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateGradientColor, gColor5, gColor6, 0.6f).setEase(LeanTweenType.easeOutQuad);
         }
-        else if (currTime2 > 70f && !changedColor7)
+        else if (colorTime > 70f && !changedColor7)
         {
             changedColor7 = true;
             LeanTween.value(gameObject, updateColor, bgColor6, bgColor7, 0.6f).setEase(LeanTweenType.easeOutQuad);
-            LeanTween.value(gameObject, updateColor2, gColor6, gColor7, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateGradientColor, gColor6, gColor7, 0.6f).setEase(LeanTweenType.easeOutQuad);
         }
-        else if (currTime2 > 80f && !changedColor0)
+        else if (colorTime > 80f && !changedColor0)
         {
             // Colour pair 0 returns at 80 s and the timer resets at 90 s. The next change is at 10
             // s, so pair 0 stays for 20 s while the others stay for 10 s.
             changedColor0 = true;
             LeanTween.value(gameObject, updateColor, bgColor7, bgColor0, 0.6f).setEase(LeanTweenType.easeOutQuad);
-            LeanTween.value(gameObject, updateColor2, gColor7, gColor0, 0.6f).setEase(LeanTweenType.easeOutQuad);
+            LeanTween.value(gameObject, updateGradientColor, gColor7, gColor0, 0.6f).setEase(LeanTweenType.easeOutQuad);
         }
-        else if (currTime2 > 90f)
+        else if (colorTime > 90f)
         {
             // Clearing every flag restarts the cycle at pair 1 once the timer passes 10 s again.
-            currTime2 = 0f;
+            colorTime = 0f;
             changedColor0 = false;
             changedColor1 = false;
             changedColor2 = false;
@@ -225,7 +225,7 @@ public class CameraFollower : MonoBehaviour
         cameraMain.backgroundColor = color;
     }
 
-    private void updateColor2(Color color)
+    private void updateGradientColor(Color color)
     {
         gradientSpriteRenderer.color = color;
     }

@@ -17,9 +17,9 @@ public class LevelObject : MonoBehaviour {
 	public bool angleFixed;
 
 	Vector2 position = new Vector2 ();
-	Vector2 temp = new Vector2 ();
+	Vector2 movedPosition = new Vector2 ();
 	float angle;
-	float speed;
+	float offset;
 	float angleInRad;
 
 	void Awake () {
@@ -42,20 +42,20 @@ public class LevelObject : MonoBehaviour {
 
 			if(movingInCircle) {
 				angleInRad = angle * Mathf.Deg2Rad;
-				temp.Set(
+				movedPosition.Set(
 					position.x + (movingInCircleClockwise? Mathf.Sin (angleInRad) * movingRange: Mathf.Cos (angleInRad) * movingRange),
 					position.y + (movingInCircleClockwise? Mathf.Cos (angleInRad) * movingRange: Mathf.Sin (angleInRad) * movingRange));
 			} else {
 				// The +180 makes the two directions start opposite. The offset runs from
 				// -movingRange to +movingRange along movingAngle, e.g. angle 90, not inverse:
 				// sin(270°) = -1, so the offset is -movingRange.
-				speed = Mathf.Sin ((movingInverse? angle: angle+180) * Mathf.Deg2Rad) * movingRange;
+				offset = Mathf.Sin ((movingInverse? angle: angle+180) * Mathf.Deg2Rad) * movingRange;
 				angleInRad = movingAngle * Mathf.Deg2Rad;
-				temp.Set(
-					position.x + Mathf.Cos (angleInRad)*speed,
-					position.y + Mathf.Sin (angleInRad)*speed);
+				movedPosition.Set(
+					position.x + Mathf.Cos (angleInRad)*offset,
+					position.y + Mathf.Sin (angleInRad)*offset);
 			}
-			transform.localPosition = temp;
+			transform.localPosition = movedPosition;
 		}
 
 	}
