@@ -33,7 +33,7 @@ public class FPSCounter : MonoBehaviour
 		if( timeleft <= 0.0 )
 		{
 			// display two fractional digits (f2 format)
-			float fps = (float)(accum/frames);
+			float fps = accum/frames;
 			string format = System.String.Format("{0:F2} FPS",fps);
 			FPSText.text = format;
 			

@@ -245,76 +245,76 @@ public class GameData
 		}
 
 		string name = "gameStart";
-		Dictionary<string, object> paramss = new Dictionary<string, object>();
-		paramss.Add("playTime", playTime);
-		paramss.Add("bestScore", bestScore);
-		paramss.Add("coin", coin);
-		paramss.Add("level", "level_" + level);
-		paramss.Add("speedLevel", "level_" + speedLevel);
-		paramss.Add("shieldItem", shieldItem);
-		paramss.Add("scoreLevel", "level_" + scoreLevel);
-		UnityAnalytics.CustomEvent(name, paramss);
+		Dictionary<string, object> parameters = new Dictionary<string, object>();
+		parameters.Add("playTime", playTime);
+		parameters.Add("bestScore", bestScore);
+		parameters.Add("coin", coin);
+		parameters.Add("level", "level_" + level);
+		parameters.Add("speedLevel", "level_" + speedLevel);
+		parameters.Add("shieldItem", shieldItem);
+		parameters.Add("scoreLevel", "level_" + scoreLevel);
+		UnityAnalytics.CustomEvent(name, parameters);
 	}
 	
 	public void TrackGameLevelup()
 	{
 		string name = "gameLevelup";
-		Dictionary<string, object> paramss = new Dictionary<string, object>();
-		paramss.Add("bestScore", bestScore);
-		paramss.Add("coin", coin);
-		paramss.Add("level", "level_" + level);
-		paramss.Add("speedLevel", "level_" + speedLevel);
-		paramss.Add("shieldItem", shieldItem);
-		paramss.Add("scoreLevel", "level_" + scoreLevel);
-		UnityAnalytics.CustomEvent(name, paramss);
+		Dictionary<string, object> parameters = new Dictionary<string, object>();
+		parameters.Add("bestScore", bestScore);
+		parameters.Add("coin", coin);
+		parameters.Add("level", "level_" + level);
+		parameters.Add("speedLevel", "level_" + speedLevel);
+		parameters.Add("shieldItem", shieldItem);
+		parameters.Add("scoreLevel", "level_" + scoreLevel);
+		UnityAnalytics.CustomEvent(name, parameters);
 	}
 	
 	public void TrackSpeedUpgrade()
 	{
 		string name = "speedUpgradeLevel";
-		Dictionary<string, object> paramss = new Dictionary<string, object>();
-		paramss.Add("level", "level_" + speedLevel);
-		UnityAnalytics.CustomEvent(name, paramss);
+		Dictionary<string, object> parameters = new Dictionary<string, object>();
+		parameters.Add("level", "level_" + speedLevel);
+		UnityAnalytics.CustomEvent(name, parameters);
 	}
 	
 	public void TrackShieldPurchase()
 	{
 		string name = "shieldPurchase";
-		Dictionary<string, object> paramss = new Dictionary<string, object>();
-		paramss.Add("item", shieldItem);
-		UnityAnalytics.CustomEvent(name, paramss);
+		Dictionary<string, object> parameters = new Dictionary<string, object>();
+		parameters.Add("item", shieldItem);
+		UnityAnalytics.CustomEvent(name, parameters);
 	}
 	
 	public void TrackScoreUpgrade()
 	{
 		string name = "scoreUpgradeLevel";
-		Dictionary<string, object> paramss = new Dictionary<string, object>();
-		paramss.Add("level", "level_" + scoreLevel);
-		UnityAnalytics.CustomEvent(name, paramss);
+		Dictionary<string, object> parameters = new Dictionary<string, object>();
+		parameters.Add("level", "level_" + scoreLevel);
+		UnityAnalytics.CustomEvent(name, parameters);
 	}
 	
 	public void TrackSocial(string type)
 	{
 		string name = "social";
-		Dictionary<string, object> paramss = new Dictionary<string, object>();
-		paramss.Add("type", type);
-		UnityAnalytics.CustomEvent(name, paramss);
+		Dictionary<string, object> parameters = new Dictionary<string, object>();
+		parameters.Add("type", type);
+		UnityAnalytics.CustomEvent(name, parameters);
 	}
 	
 	public void TrackFreeCoin(string type)
 	{
 		string name = "freeCoin";
-		Dictionary<string, object> paramss = new Dictionary<string, object>();
-		paramss.Add("type", type);
-		UnityAnalytics.CustomEvent(name, paramss);
+		Dictionary<string, object> parameters = new Dictionary<string, object>();
+		parameters.Add("type", type);
+		UnityAnalytics.CustomEvent(name, parameters);
 	}
 	
 	public void TrackContinue(string type)
 	{
 		string name = "gameContinue";
-		Dictionary<string, object> paramss = new Dictionary<string, object>();
-		paramss.Add("type", type);
-		UnityAnalytics.CustomEvent(name, paramss);
+		Dictionary<string, object> parameters = new Dictionary<string, object>();
+		parameters.Add("type", type);
+		UnityAnalytics.CustomEvent(name, parameters);
 	}
 	
 	public void TrackBonus(int type)
@@ -334,9 +334,9 @@ public class GameData
 		}
 		
 		string name = "gameBonus";
-		Dictionary<string, object> paramss = new Dictionary<string, object>();
-		paramss.Add("type", typeString);
-		UnityAnalytics.CustomEvent(name, paramss);
+		Dictionary<string, object> parameters = new Dictionary<string, object>();
+		parameters.Add("type", typeString);
+		UnityAnalytics.CustomEvent(name, parameters);
 	}
 	
 	public void TrackIAP(string id)
@@ -379,7 +379,7 @@ public class GameData
 		
 		int remindTimeSecond = 259200;
 		string title = Localization.Instance.GetText("daily_bonus") + ": ???";
-		int notificationId = SA_Singleton<UM_NotificationController>.Instance.ScheduleLocalNotification("Follow the Line EX", title, remindTimeSecond);
+		SA_Singleton<UM_NotificationController>.Instance.ScheduleLocalNotification("Follow the Line EX", title, remindTimeSecond);
 	}
 	
 	public void ClaimBonus()
