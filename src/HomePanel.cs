@@ -257,7 +257,7 @@ public class HomePanel : MonoBehaviour
 
     void Share()
     {
-        Application.OpenURL("https://www.facebook.com/000000000000000");
+        Application.OpenURL(GameData.FB_GALVITO_URL);
     }
 
     void Leaderboard()
@@ -265,8 +265,8 @@ public class HomePanel : MonoBehaviour
         if (UM_GameServiceManager.Instance.ConnectionSate == UM_ConnectionState.CONNECTED)
         {
             // The best score is submitted before the board opens, so the board can include it.
-            UM_GameServiceManager.Instance.SubmitScore("lb_linerunner", GameData.Instance.GetBestScore());
-            UM_GameServiceManager.Instance.ShowLeaderBoardUI("lb_linerunner");
+            UM_GameServiceManager.Instance.SubmitScore(GameData.LEADBOARD_ID, GameData.Instance.GetBestScore());
+            UM_GameServiceManager.Instance.ShowLeaderBoardUI(GameData.LEADBOARD_ID);
         }
         else
         {
@@ -281,8 +281,8 @@ public class HomePanel : MonoBehaviour
     {
         UM_GameServiceManager.OnPlayerConnected -= OnPlayerConnected;
         Debug.Log("Player Connected");
-        UM_GameServiceManager.Instance.SubmitScore("lb_linerunner", GameData.Instance.GetBestScore());
-        UM_GameServiceManager.Instance.ShowLeaderBoardUI("lb_linerunner");
+        UM_GameServiceManager.Instance.SubmitScore(GameData.LEADBOARD_ID, GameData.Instance.GetBestScore());
+        UM_GameServiceManager.Instance.ShowLeaderBoardUI(GameData.LEADBOARD_ID);
     }
 
     void OnPlayerDisconnected()

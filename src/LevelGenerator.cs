@@ -21,7 +21,7 @@ public class LevelGenerator : MonoBehaviour {
 	void Awake () {
 		Debug.Log("Total Level: " + (levelItems.Length-levelItemOffset));
 		ObjectPool pool = new ObjectPool( playerExplosion, 1, delegate(GameObject go){});
-		ObjectPoolManager.Instance.CreatePool("player_explosion", pool);
+		ObjectPoolManager.Instance.CreatePool(PlayerExplosion.Type, pool);
 		
 		GameController.OnGameHome += OnGameHome;
 		GameController.OnGameStart += OnGameStart;

@@ -159,15 +159,15 @@ public class ResultPanel : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Only type 1 bonuses are handled here, and only when the round score reaches the bonus's
-	/// required score. Type 2 bonuses are handled in CheckBonusLevel on level-up.
+	/// Only score bonuses are handled here, and only when the round score reaches the bonus's
+	/// required score. Level bonuses are handled in CheckBonusLevel on level-up.
 	/// </summary>
 	private void CheckBonusScore() {
 		//Check bonus
 		if( GameData.Instance.CheckBonus() && !GameData.Instance.isBonusClaimed() ) {
 			BonusData bonusData = GameData.Instance.GetBonusData();
 			
-			if(bonusData.type == 1 ) {
+			if(bonusData.type == GameData.BONUS_SCORE ) {
 				//Check Bonus & Score
 				if(GameData.Instance.GetCurScore() >= bonusData.requiredScore ) {
 					//Give bonus coins
@@ -178,12 +178,12 @@ public class ResultPanel : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Called only through Invoke after a level-up. It pays type 2 bonuses regardless of score.
+	/// Called only through Invoke after a level-up. It pays level bonuses regardless of score.
 	/// </summary>
 	private void CheckBonusLevel() {
 		if( GameData.Instance.CheckBonus() && !GameData.Instance.isBonusClaimed() ) {
 			BonusData bonusData = GameData.Instance.GetBonusData();
-			if(bonusData.type == 2 ) {
+			if(bonusData.type == GameData.BONUS_LEVEL ) {
 				//Give bonus coins
 				GameController.BonusCoin(bonusData.coin);
 			}
@@ -306,10 +306,10 @@ public class ResultPanel : MonoBehaviour {
 		string link = "https://www.facebook.com/407964442710906";
 		// The page link is the default, and Android and iOS post their store page instead.
 		if( Application.platform == RuntimePlatform.Android ) {
-			link = "https://play.google.com/store/apps/details?id=com.galvito.game.linerunner";
+			link = GameData.ANDROID_URL;
 		}
 		else if( Application.platform == RuntimePlatform.IPhonePlayer ) {
-			link = "https://itunes.apple.com/app/id1058457191";
+			link = GameData.IOS_URL;
 		}
 
 		SA_Singleton<SPFacebook>.Instance.PostWithAuthCheck(
@@ -337,10 +337,10 @@ public class ResultPanel : MonoBehaviour {
 	void Share() {
 		string link = string.Empty;
 		if( Application.platform == RuntimePlatform.Android ) {
-			link = "https://play.google.com/store/apps/details?id=com.galvito.game.linerunner";
+			link = GameData.ANDROID_URL;
 		}
 		else if( Application.platform == RuntimePlatform.IPhonePlayer ) {
-			link = "https://itunes.apple.com/app/id1058457191";
+			link = GameData.IOS_URL;
 		}
 
 		string shareText = Localization.Instance.GetText("share2") + " " + link;

@@ -322,7 +322,7 @@ public class Shop2Panel : MonoBehaviour
 			if(sound != null && GameData.Instance.GetSoundOn())
 				sound.Play();
 			
-			GameController.TotalCoinSet(GameData.Instance.GetTotalCoin() + 69);
+			GameController.TotalCoinSet(GameData.Instance.GetTotalCoin() + GameData.COIN_FREE);
 			
 			GameData.Instance.ClaimFreeCoin();
 			freeButton.interactable = false;
@@ -357,7 +357,7 @@ public class Shop2Panel : MonoBehaviour
 			if(sound != null && GameData.Instance.GetSoundOn())
 				sound.Play();
 			
-			GameController.TotalCoinSet(GameData.Instance.GetTotalCoin() + 69);
+			GameController.TotalCoinSet(GameData.Instance.GetTotalCoin() + GameData.COIN_FREE);
 			
 			GameData.Instance.ClaimFreeCoin();
 			freeButton.interactable = false;
@@ -377,7 +377,7 @@ public class Shop2Panel : MonoBehaviour
 	{
 		if(result == "Finished")
 		{
-			GameController.TotalCoinSet(GameData.Instance.GetTotalCoin() + 29);
+			GameController.TotalCoinSet(GameData.Instance.GetTotalCoin() + GameData.COIN_VIDEO);
 			
 			if(sound != null && GameData.Instance.GetSoundOn())
 				sound.Play();
